@@ -60,7 +60,7 @@ namespace Torritix.DCU.ViewModels.Base
         {
             try
             {
-                Process.Start(PrivacyStatementLinkUrl);
+                Process.Start(new ProcessStartInfo(PrivacyStatementLinkUrl) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

@@ -148,6 +148,7 @@ namespace Torritix.Asimov.Configuration.Storage
     /// <summary>
     /// A registry key such as HKLM\SOFTWARE\..., one subkey a section
     /// </summary>
+    [System.Runtime.Versioning.SupportedOSPlatform("windows")]
     public class RegistryStorage : ConfigStorage
     {
         private readonly RegistryKey _hive;

@@ -49,7 +49,7 @@ namespace Torritix.DCU.TrayElements
 
             SysTrayIcon.AddBalloonClosingHandler(this, this.OnBalloonClosing);
 
-            BalloonTitle = App.AppInfo.Name;
+            BalloonTitle = App.ApplicationInfo.Name;
 
             if (App.Current.CustomNotificationScheduled)
             {

@@ -14,7 +14,7 @@ using Torritix.GUI.Core.TrayElements;
 namespace Torritix.DCU.TrayElements
 {
     /// <summary>
-    /// Interaction logic for ToasterCustomNotification.xml
+    /// Interaction logic for ToasterCustomNotification.xaml
     /// </summary>
     public partial class ToasterCustomNotification : UserControl
     {

@@ -54,7 +54,7 @@ namespace Torritix.DCU.ViewModels.Base
                         this.CanLaunchPrivacyStatement));
         #endregion
 
-        #region Private Members
+        #region Private Methods
 
         private void DoLaunchPrivacyStatement()
         {

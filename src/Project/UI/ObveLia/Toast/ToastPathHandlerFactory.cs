@@ -1,6 +1,5 @@
 using Torritix.Asimov.FrameworkCore.RequestHandler;
 using Torritix.Asimov.Logger;
-using Torritix.DCU.Toast;
 using Torritix.DCU.ViewModels;
 using System;
 
